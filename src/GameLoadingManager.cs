@@ -48,8 +48,8 @@ namespace RocketNarwhal
             // collision.
             Narwhal.NarwhalCollisionMap = content.Load<Texture2D>(@"Images\Narwhal\Narwhal");
             Narwhal.RocketNarwhalTexture = content.Load<Texture2D>(@"Images\Narwhal\RocketNarwhal");
-            Narwhal.PlayerIndexIndicator = content.Load<Texture2D>(@"Images\other\IndexCircle");
-            Narwhal.QuadrantIndicator = content.Load<Texture2D>(@"Images\other\Quadrant");
+            Narwhal.PlayerIndexIndicator = content.Load<Texture2D>(@"Images\Other\IndexCircle");
+            Narwhal.QuadrantIndicator = content.Load<Texture2D>(@"Images\Other\Quadrant");
             Narwhal.Font = content.Load<SpriteFont>(@"Fonts\OCRA32");
 
 

@@ -1,6 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using RocketNarwhal.Sprites;
+using Sprites;
 using System;
 
 namespace RocketNarwhal
@@ -150,8 +150,7 @@ namespace RocketNarwhal
         public override void Update(GameTime gameTime)
         {
             UpdateCollisionRectangle();
-            // The return value is discarded, so Update never sets Removable.
-            CheckRemovable();
+            removable = CheckRemovable();
             Move();
         }
 
