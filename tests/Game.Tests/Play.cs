@@ -30,6 +30,8 @@ namespace Game.Tests
         }
 
         private static bool attached;
+        // Held so that no finalizer tears down a window or device of a game that has ended.
+        private static readonly List<Game1> Games = new List<Game1>();
         private readonly IEnumerator<int> script;
         private readonly List<(int frame, string command)> releases = new List<(int, string)>();
         private int wait;
@@ -62,6 +64,7 @@ namespace Game.Tests
                     // Games are left undisposed: disposing one shuts SDL and OpenAL down for good
                     // in this process. So the four pads attached once stay pads One to Four.
                     Game1 game = new Game1();
+                    Games.Add(game);
                     if (!attached)
                         VirtualGamePad.Attach();
                     attached = true;
