@@ -115,11 +115,10 @@ namespace RocketNarwhal
         public bool CheckRemovable()
         {
             // The margin is twice the larger frame side, so a flame is removed only once fully out
-            // of view. With 32x32 frames a flame must pass 64 pixels beyond an edge. The top edge
-            // is checked against Left, not Top.
+            // of view. With 32x32 frames a flame must pass 64 pixels beyond an edge.
             if (((position.X < Game1.ActiveWindow.Left - 2 * Math.Max(FrameSize.X, FrameSize.Y)) ||
                 (position.X > Game1.ActiveWindow.Right + 2 * Math.Max(FrameSize.X, FrameSize.Y))) ||
-                ((position.Y < Game1.ActiveWindow.Left - 2 * Math.Max(FrameSize.X, FrameSize.Y)) ||
+                ((position.Y < Game1.ActiveWindow.Top - 2 * Math.Max(FrameSize.X, FrameSize.Y)) ||
                 (position.Y > Game1.ActiveWindow.Bottom + 2 * Math.Max(FrameSize.X, FrameSize.Y))))
             {
                 return true;

@@ -171,10 +171,12 @@ namespace RocketNarwhal
                     break;
                 case GameState.MainMenu:
                     // Both games are switched off and the join table is cleared on every main-menu
-                    // frame. The join screen therefore always opens with no pads joined.
+                    // frame. The join screen therefore always opens with no pads joined, and with
+                    // every join counter nonzero so an A still held from a menu does not join.
                     SwitchNarwhalComponentStatus(false);
                     SwitchUnicornComponentStatus(false);
                     ResetJoinStatus();
+                    for (int i = 0; i < 4; i++) joinCounter[i] = 10;
                     mainMenu.Update();
                     HandleMainMenuSelections();
                     break;
@@ -319,6 +321,7 @@ namespace RocketNarwhal
                     // This appends the five main-menu items each time it runs.
                     InitializeMainMenu();
                     CurrentState = GameState.MainMenu;
+                    break;
                 }
             }
         }
@@ -508,7 +511,7 @@ namespace RocketNarwhal
             }
             // B returns to the main menu on any frame, even the one in which a difficulty was just
             // chosen.
-            for (PlayerIndex p = PlayerIndex.One; p < PlayerIndex.Four; p++)
+            for (PlayerIndex p = PlayerIndex.One; p <= PlayerIndex.Four; p++)
             {
                 GamePadState state = GamePad.GetState(p);
                 if (state.Buttons.B == ButtonState.Pressed)
@@ -684,7 +687,7 @@ namespace RocketNarwhal
         #region Game Over Methods
         private void HandleGameOverInput()
         {
-            for (PlayerIndex p = PlayerIndex.One; p <= PlayerIndex.Three; p++)
+            for (PlayerIndex p = PlayerIndex.One; p <= PlayerIndex.Four; p++)
             {
                 GamePadState state = GamePad.GetState(p);
                 if (state.Buttons.B == ButtonState.Pressed)
@@ -709,7 +712,7 @@ namespace RocketNarwhal
         #region Instruction Methods
         private void HandleInstructionInput()
         {
-            for (PlayerIndex p = PlayerIndex.One; p <= PlayerIndex.Three; p++)
+            for (PlayerIndex p = PlayerIndex.One; p <= PlayerIndex.Four; p++)
             {
                 GamePadState state = GamePad.GetState(p);
                 if (state.Buttons.B == ButtonState.Pressed)
@@ -728,7 +731,7 @@ namespace RocketNarwhal
         #region Miscellaneous Methods
         private bool AllAButtonsReleased()
         {
-            for (PlayerIndex p = PlayerIndex.One; p <= PlayerIndex.Three; p++)
+            for (PlayerIndex p = PlayerIndex.One; p <= PlayerIndex.Four; p++)
             {
                 GamePadState state = GamePad.GetState(p);
                 if (state.Buttons.A == ButtonState.Pressed)

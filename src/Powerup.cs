@@ -160,7 +160,7 @@ namespace RocketNarwhal
             // window. With a 96x96 frame that margin is 192.
             if (position.X < Game1.ActiveWindow.Left - 2 * Math.Max(FrameSize.X, FrameSize.Y) ||
                position.X > Game1.ActiveWindow.Right + 2 * Math.Max(FrameSize.X, FrameSize.Y) ||
-               position.Y < Game1.ActiveWindow.Left - 2 * Math.Max(FrameSize.X, FrameSize.Y) ||
+               position.Y < Game1.ActiveWindow.Top - 2 * Math.Max(FrameSize.X, FrameSize.Y) ||
                position.Y > Game1.ActiveWindow.Bottom + 2 * Math.Max(FrameSize.X, FrameSize.Y))
                 return true;
             else

@@ -62,9 +62,8 @@ namespace RocketNarwhal
 
         private void HandleDPadInput()
         {
-            // The loop stops before PlayerIndex.Four, so only pads One to Three steer; several
-            // held pads add their turns together in one frame.
-            for (PlayerIndex i = PlayerIndex.One; i < PlayerIndex.Four; i++)
+            // Pads One to Four steer; several held pads add their turns together in one frame.
+            for (PlayerIndex i = PlayerIndex.One; i <= PlayerIndex.Four; i++)
             {
                 // Increment/Decremented Based on Arrow Input
                 if (GamePad.GetState(i).DPad.Right == ButtonState.Pressed

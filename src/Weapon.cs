@@ -564,10 +564,9 @@ namespace RocketNarwhal
         /// </summary>
         private void RemoveBullets()
         {
-            for (int i = 0; i < BulletList.Count; i++)
+            // Counting downward, so removing an item shifts none that are still to be checked.
+            for (int i = BulletList.Count - 1; i >= 0; i--)
             {
-                // Removing while counting upward shifts the next item into index i, which the loop
-                // then skips; a skipped bullet is left for the next frame's pass.
                 if (BulletList[i].Removable)
                 {
                     BulletList.RemoveAt(i);
@@ -579,11 +578,11 @@ namespace RocketNarwhal
 
         private void RemoveLasers()
         {
-            // Switching away from the beam clears the beam bullet held in the list; comparing
+            // Switching away from the beam clears the beam bullets held in the list; comparing
             // against the type from the previous frame makes this run only on the frame of the
             // switch.
             if ((prevTypeOfWeapon == WeaponType.BeamLaser) && (TypeOfWeapon != WeaponType.BeamLaser))
-                for (int i = 0; i < BulletList.Count; i++) BulletList.RemoveAt(i);
+                BulletList.RemoveAll(bullet => bullet.BulletType == WeaponType.BeamLaser);
             // Recorded after the check so the next frame can detect a change of weapon type.
             prevTypeOfWeapon = TypeOfWeapon;
         }

@@ -113,11 +113,10 @@ namespace Sprites
             // Animation needs a positive frame period and at least one column; otherwise frame 0
             // stays fixed.
             isAnimated = (frameRate > 0 && spriteSheetSize.X > 0);
-            // Here only the size is scaled, not the offset, so at a scale other than 1 this
-            // rectangle differs from the one UpdateCollisionRectangle builds.
+            // Centered on position and scaled, as UpdateCollisionRectangle builds it.
             collisionRectangle = new Rectangle(
-                (int)(position.X - frameSize.X / 2),
-                (int)(position.Y - frameSize.Y / 2),
+                (int)(position.X - frameSize.X * scale.X / 2),
+                (int)(position.Y - frameSize.Y * scale.Y / 2),
                 (int)(frameSize.X * scale.X),
                 (int)(frameSize.Y * scale.Y));
             alphaData = null;
@@ -272,7 +271,7 @@ namespace Sprites
             {
                 // Despite its name, frameRate is the frame duration in milliseconds, counted down
                 // by elapsed time.
-                frameTimer -= gameTime.ElapsedGameTime.Milliseconds;
+                frameTimer -= (int)gameTime.ElapsedGameTime.TotalMilliseconds;
                 // The frame changes only once the timer goes below zero, so each frame lasts a
                 // little over frameRate; a long pause still advances just one frame.
                 if (frameTimer < 0)
@@ -332,7 +331,7 @@ namespace Sprites
                 }
             }
             else
-                throw new ArgumentNullException("Could not set color data for the given texture.");
+                throw new ArgumentNullException("texture", "Could not set color data for the given texture.");
         }
 
         /// <summary>
@@ -362,13 +361,13 @@ namespace Sprites
                     {
                         try
                         {
-                            // The index treats the rectangle width as the texture's row length, so
-                            // this works only when the collision rectangle matches the texture
-                            // size at scale 1.
-                            byte sprite1Alpha = alphaData[(x - collisionRectangle.Left) +
-                                        ((y - collisionRectangle.Top) * collisionRectangle.Width)];
-                            byte sprite2Alpha = sprite2Data[(x - sprite2.Left) +
-                                        ((y - sprite2.Top) * sprite2.Width)];
+                            // Each pixel is scaled back to the unscaled frame, and the frame width
+                            // is taken as the collision map's row length, so this works only when
+                            // the map is one frame wide.
+                            byte sprite1Alpha = alphaData[(int)((x - collisionRectangle.Left) / scale.X) +
+                                        ((int)((y - collisionRectangle.Top) / scale.Y) * frameSize.X)];
+                            byte sprite2Alpha = sprite2Data[(int)((x - sprite2.Left) / collidingSprite.scale.X) +
+                                        ((int)((y - sprite2.Top) / collidingSprite.scale.Y) * collidingSprite.frameSize.X)];
 
                             // Collision should be detected ONLY in non-transparent pixel regions
                             if (sprite1Alpha != 0 && sprite2Alpha != 0)

@@ -68,7 +68,7 @@ namespace Game.Tests
                 yield return p.Pad("1 down");
                 yield return p.Pad("1 a");
                 Assert.Equal(GameState.Instructions, Game1.CurrentState);
-                yield return p.Pad("3 b");
+                yield return p.Pad("4 b");
                 Assert.Equal(GameState.MainMenu, Game1.CurrentState);
             }
         }
@@ -81,9 +81,11 @@ namespace Game.Tests
             {
                 yield return 10;
                 yield return p.Pad("1 start");
-                yield return p.Pad("1 a");
+                // The A that chose Adventure, still held, chooses nothing on the next screen.
+                yield return p.Pad("4 a 1", 20);
                 Assert.Equal(GameState.DifficultySelect, Game1.CurrentState);
-                yield return p.Pad("2 b");
+                yield return p.Pad("4 a 0");
+                yield return p.Pad("4 b");
                 Assert.Equal(GameState.MainMenu, Game1.CurrentState);
                 GameDifficulty[] rows = { GameDifficulty.Easy, GameDifficulty.Normal, GameDifficulty.Hard };
                 for (int row = 0; row < 3; row++)

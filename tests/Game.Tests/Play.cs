@@ -124,9 +124,9 @@ namespace Game.Tests
         /// <summary>
         /// A cod that stays where it is put.
         /// </summary>
-        public static Enemy Cod(Vector2 position, int health = 1)
+        public static Enemy Cod(Vector2 position, int health = 1, float scale = 1)
         {
-            var cod = new Enemy(Enemy.EnemyType.Cod, health, position, Vector2.Zero, Vector2.One, 0.5f, new Point(60, 25), new Point(4, 2), 60);
+            var cod = new Enemy(Enemy.EnemyType.Cod, health, position, Vector2.Zero, new Vector2(scale), 0.5f, new Point(60, 25), new Point(4, 2), 60);
             InteractionManager.EnemyList.Add(cod);
             return cod;
         }

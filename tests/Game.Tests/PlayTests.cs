@@ -58,7 +58,7 @@ namespace Game.Tests
             IEnumerable<int> Script(Play p)
             {
                 Guide.SimulateTrialMode = false;
-                foreach (int wait in p.StartGame(true, 1)) yield return wait;
+                foreach (int wait in p.StartGame(true, 4)) yield return wait;
                 p.NoSpawns();
                 Narwhal player = Play.Player();
                 Play.Cod(player.Position + new Vector2(250, 0)).Shoot(new Vector2(-5, 0));
@@ -67,7 +67,7 @@ namespace Game.Tests
                 Assert.False(player.Removable);
                 InteractionManager.EnemyList.Clear();
                 foreach (int wait in p.Until(() => player.Position.Y > 720, 300, "the body falls")) yield return wait;
-                yield return p.Pad("1 a");
+                yield return p.Pad("4 a");
                 foreach (int wait in p.Until(() => !player.Invulnerable, 200, "the grace period ends")) yield return wait;
 
                 // On the last life an enemy's body puts the player out of lives.
@@ -81,7 +81,7 @@ namespace Game.Tests
                 Assert.Equal(GameState.RocketGame, Game1.CurrentState);
                 foreach (int wait in p.Until(() => Game1.CurrentState == GameState.GameOver, 120, "the game-over screen")) yield return wait;
                 Assert.True(p.Game1.gameOver.IsPlaying);
-                yield return p.Pad("1 b");
+                yield return p.Pad("4 b");
                 Assert.Equal(GameState.MainMenu, Game1.CurrentState);
             }
         }
@@ -325,8 +325,9 @@ namespace Game.Tests
                 Assert.All(cods, c => Assert.Equal(0, c.Health));
                 InteractionManager.EnemyList.Clear();
 
-                // A dead player isn't hit again.
-                Play.Cod(player.Position);
+                // A cod drawn at twice its size hits with all of its body, and a dead player isn't
+                // hit again.
+                Play.Cod(player.Position + new Vector2(150, 0), 1, 2);
                 yield return 10;
                 Assert.False(player.Life);
                 Assert.Equal(2, player.Lives);
