@@ -314,7 +314,6 @@ namespace Game.Tests
                 yield return 5;
                 Assert.True(player.Life);
                 InteractionManager.EnemyList.Clear();
-                player.Invulnerable = false;
 
                 // A railgun round runs through several enemies, and a dead one isn't hit again.
                 player.ActiveWeapon.TypeOfWeapon = Weapon.WeaponType.Railgun;
@@ -324,10 +323,11 @@ namespace Game.Tests
                 Assert.All(cods, c => Assert.False(c.Life));
                 Assert.All(cods, c => Assert.Equal(0, c.Health));
                 InteractionManager.EnemyList.Clear();
+                player.Invulnerable = false;
 
                 // A cod drawn at twice its size hits with all of its body, and a dead player isn't
                 // hit again.
-                Play.Cod(player.Position + new Vector2(150, 0), 1, 2);
+                Play.Cod(player.Position + new Vector2(150, -30), 1, 2);
                 yield return 10;
                 Assert.False(player.Life);
                 Assert.Equal(2, player.Lives);
