@@ -95,6 +95,8 @@ namespace Game.Tests
                 foreach (int wait in p.StartGame(true, 1)) yield return wait;
                 p.NoSpawns();
                 Narwhal player = Play.Player();
+                // A cod's shot can't take away the life the test counts.
+                player.Invulnerable = true;
                 Enemy[] onScreen = { Play.Cod(new Vector2(900, 200)), Play.Cod(new Vector2(1000, 600)) };
                 Enemy offScreen = Play.Cod(new Vector2(1500, 300));
                 foreach (Powerup.PowerType type in Enum.GetValues<Powerup.PowerType>())
