@@ -19,9 +19,9 @@ namespace RocketNarwhal
     {
         public const float GRAVITY = 0.09f;
 
-        public Microsoft.Xna.Framework.Audio.AudioEngine audioEngine;
-        public Microsoft.Xna.Framework.Audio.WaveBank waveBank;
-        public Microsoft.Xna.Framework.Audio.SoundBank soundBank;
+        public AudioEngine audioEngine;
+        public WaveBank waveBank;
+        public SoundBank soundBank;
 
         public Cue menuLoop, gameOver;
         public Cue rocketGameSong, spaceMusic;
@@ -43,7 +43,7 @@ namespace RocketNarwhal
         private Texture2D eggTexture;
         private bool rocketGame;
 
-        private Microsoft.Xna.Framework.GamerServices.GamerServicesComponent gamerServices;
+        private GamerServicesComponent gamerServices;
         private GameLoadingManager LoadingManager;
         private BackgroundManager backgroundManager;
         private EnemySpawnManager spawnManager;
@@ -215,7 +215,7 @@ namespace RocketNarwhal
 
         protected override void Draw(GameTime gameTime)
         {
-            GraphicsDevice.Clear(Microsoft.Xna.Framework.Color.Black);
+            GraphicsDevice.Clear(Color.Black);
             // FrontToBack sorts by layer depth. Backgrounds at 0 sit behind the backer strips at
             // 0.1, which sit behind text and icons at 0.9999 to 1.
             spriteBatch.Begin(SpriteSortMode.FrontToBack, BlendState.AlphaBlend);
@@ -332,11 +332,11 @@ namespace RocketNarwhal
             // An origin of half the measured string size centres the text on the title-safe
             // centre.
             spriteBatch.DrawString(MenuFont, message, new Vector2(GraphicsDevice.Viewport.TitleSafeArea.Center.X,
-                GraphicsDevice.Viewport.TitleSafeArea.Center.Y), Microsoft.Xna.Framework.Color.White,
+                GraphicsDevice.Viewport.TitleSafeArea.Center.Y), Color.White,
                 0.0f, new Vector2(MenuFont.MeasureString(message).X / 2, MenuFont.MeasureString(message).Y / 2), 1.0f,
                 SpriteEffects.None, 1.0f);
-            spriteBatch.Draw(menuBacker, new Rectangle(0, 310, 1280, 100), null, Microsoft.Xna.Framework.Color.White, 0, Vector2.Zero, SpriteEffects.None, 0.1f);
-            spriteBatch.Draw(menuBackgrounds[0], Vector2.Zero, null, Microsoft.Xna.Framework.Color.White, 0, Vector2.Zero, 1f, SpriteEffects.None, 0f);
+            spriteBatch.Draw(menuBacker, new Rectangle(0, 310, 1280, 100), null, Color.White, 0, Vector2.Zero, SpriteEffects.None, 0.1f);
+            spriteBatch.Draw(menuBackgrounds[0], Vector2.Zero, null, Color.White, 0, Vector2.Zero, 1f, SpriteEffects.None, 0f);
             
         }
         #endregion
@@ -407,9 +407,9 @@ namespace RocketNarwhal
 
         private void DrawMainMenuBackgrounds(SpriteBatch spriteBatch)
         {
-            spriteBatch.DrawString(MenuFont, "Welcome!", new Vector2(200f, 100f), Microsoft.Xna.Framework.Color.White, 0f, Vector2.Zero, 1f, SpriteEffects.None, 1.0f);
-            spriteBatch.Draw(menuBacker, new Rectangle(180, 0, 400, 720), null, Microsoft.Xna.Framework.Color.White, 0, Vector2.Zero, SpriteEffects.None, 0.1f);
-            spriteBatch.Draw(menuBackgrounds[1], Vector2.Zero, null, Microsoft.Xna.Framework.Color.White, 0, Vector2.Zero, 1f, SpriteEffects.None, 0f);
+            spriteBatch.DrawString(MenuFont, "Welcome!", new Vector2(200f, 100f), Color.White, 0f, Vector2.Zero, 1f, SpriteEffects.None, 1.0f);
+            spriteBatch.Draw(menuBacker, new Rectangle(180, 0, 400, 720), null, Color.White, 0, Vector2.Zero, SpriteEffects.None, 0.1f);
+            spriteBatch.Draw(menuBackgrounds[1], Vector2.Zero, null, Color.White, 0, Vector2.Zero, 1f, SpriteEffects.None, 0f);
 
         }
 
@@ -523,8 +523,8 @@ namespace RocketNarwhal
 
         private void DrawDifficultyMenuBackgrounds(SpriteBatch spriteBatch)
         {
-            spriteBatch.Draw(menuBacker, new Rectangle(390, 0, 500, 720), null, Microsoft.Xna.Framework.Color.White, 0, Vector2.Zero, SpriteEffects.None, 0.1f);
-            spriteBatch.Draw(menuBackgrounds[3], Vector2.Zero, null, Microsoft.Xna.Framework.Color.White, 0, Vector2.Zero, 1f, SpriteEffects.None, 0f);
+            spriteBatch.Draw(menuBacker, new Rectangle(390, 0, 500, 720), null, Color.White, 0, Vector2.Zero, SpriteEffects.None, 0.1f);
+            spriteBatch.Draw(menuBackgrounds[3], Vector2.Zero, null, Color.White, 0, Vector2.Zero, 1f, SpriteEffects.None, 0f);
         }
         #endregion
 
@@ -566,8 +566,8 @@ namespace RocketNarwhal
 
         private void DrawPauseBackgrounds(SpriteBatch spriteBatch)
         {
-            spriteBatch.Draw(menuBacker, new Rectangle(440, 0, 400, 720), null, Microsoft.Xna.Framework.Color.White, 0, Vector2.Zero, SpriteEffects.None, 0.1f);
-            spriteBatch.Draw(menuBackgrounds[4], Vector2.Zero, null, Microsoft.Xna.Framework.Color.White, 0, Vector2.Zero, 1f, SpriteEffects.None, 0f);
+            spriteBatch.Draw(menuBacker, new Rectangle(440, 0, 400, 720), null, Color.White, 0, Vector2.Zero, SpriteEffects.None, 0.1f);
+            spriteBatch.Draw(menuBackgrounds[4], Vector2.Zero, null, Color.White, 0, Vector2.Zero, 1f, SpriteEffects.None, 0f);
         }
         #endregion
 
@@ -663,24 +663,24 @@ namespace RocketNarwhal
                     // The A icon sits 10 pixels past the measured width of "Press", after the
                     // text's 200-pixel start, and 5 pixels above the text. Rows are 100 pixels
                     // apart: player 1 at y 150, player 4 at y 450.
-                    spriteBatch.Draw(AButtonTex, new Vector2(MenuFont.MeasureString("Press").X + 210, 145 + 100 * i), null, Microsoft.Xna.Framework.Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 1);
-                    spriteBatch.DrawString(MenuFont, "Press   to join", new Vector2(200, 150 + 100 * i), Microsoft.Xna.Framework.Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 1);
+                    spriteBatch.Draw(AButtonTex, new Vector2(MenuFont.MeasureString("Press").X + 210, 145 + 100 * i), null, Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 1);
+                    spriteBatch.DrawString(MenuFont, "Press   to join", new Vector2(200, 150 + 100 * i), Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 1);
                 }
                 else if(joinStatus[i,0] && !joinStatus[i,1]) 
                 {
                     // For a joined pad the icon follows "Ready?" to prompt the second A press.
-                    spriteBatch.Draw(AButtonTex, new Vector2(MenuFont.MeasureString("Ready?").X + 210, 145 + 100 * i), null, Microsoft.Xna.Framework.Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 1);
-                    spriteBatch.DrawString(MenuFont, "Ready?", new Vector2(200, 150 + 100 * i), Microsoft.Xna.Framework.Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 1);
+                    spriteBatch.Draw(AButtonTex, new Vector2(MenuFont.MeasureString("Ready?").X + 210, 145 + 100 * i), null, Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 1);
+                    spriteBatch.DrawString(MenuFont, "Ready?", new Vector2(200, 150 + 100 * i), Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 1);
                 }
                 else if(joinStatus[i,0] && joinStatus[i,1]) 
-                    spriteBatch.DrawString(MenuFont, "Ready!", new Vector2(200, 150 + 100 * i), Microsoft.Xna.Framework.Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 1);
+                    spriteBatch.DrawString(MenuFont, "Ready!", new Vector2(200, 150 + 100 * i), Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 1);
             }
         }
 
         private void DrawJoinBackgrounds(SpriteBatch spriteBatch)
         {
-            spriteBatch.Draw(menuBacker, new Rectangle(0, 100, 1280, 440), null, Microsoft.Xna.Framework.Color.White, 0, Vector2.Zero, SpriteEffects.None, 0.1f);
-            spriteBatch.Draw(menuBackgrounds[2], Vector2.Zero, null, Microsoft.Xna.Framework.Color.White, 0, Vector2.Zero, 1f, SpriteEffects.None, 0f);
+            spriteBatch.Draw(menuBacker, new Rectangle(0, 100, 1280, 440), null, Color.White, 0, Vector2.Zero, SpriteEffects.None, 0.1f);
+            spriteBatch.Draw(menuBackgrounds[2], Vector2.Zero, null, Color.White, 0, Vector2.Zero, 1f, SpriteEffects.None, 0f);
         }
         #endregion
 
@@ -724,7 +724,7 @@ namespace RocketNarwhal
 
         private void DrawInstructionScreen(SpriteBatch spriteBatch)
         {
-            spriteBatch.Draw(menuBackgrounds[6], Vector2.Zero, null, Microsoft.Xna.Framework.Color.White, 0, Vector2.Zero, 1f, SpriteEffects.None, 0f);
+            spriteBatch.Draw(menuBackgrounds[6], Vector2.Zero, null, Color.White, 0, Vector2.Zero, 1f, SpriteEffects.None, 0f);
         }
         #endregion
 
@@ -844,7 +844,7 @@ namespace RocketNarwhal
             {
                 // An item looks highlighted only when it is both selected and enabled. Otherwise
                 // it is drawn slate grey.
-                Microsoft.Xna.Framework.Color itemColor = isSelected && enabled ? Microsoft.Xna.Framework.Color.Snow : Microsoft.Xna.Framework.Color.SlateGray;
+                Color itemColor = isSelected && enabled ? Color.Snow : Color.SlateGray;
                 if (visible)
                     spriteBatch.DrawString(MenuFont, text, position, itemColor, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0.9999f);
             }
