@@ -461,7 +461,7 @@ namespace RocketNarwhal
         {
             // Adds to downward speed each call, so repeated calls give an accelerating fall while
             // rotation advances by a fixed step.
-            speed.Y += 0.09f;
+            speed.Y += Game1.GRAVITY;
             rotation += 0.09817477f;
         }
 

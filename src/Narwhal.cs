@@ -323,7 +323,7 @@ namespace RocketNarwhal
         /// </summary>
         public void DeathDrop()
         {
-            speed.Y += 0.09f;
+            speed.Y += Game1.GRAVITY;
             position.Y += speed.Y;
             rotation -= MathHelper.Pi / 32;
         }
