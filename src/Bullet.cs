@@ -32,7 +32,7 @@ namespace RocketNarwhal
 
         // This constructor should no longer be used.
         public Bullet(Texture2D texture, Vector2 location, Vector2 velocity, float layer, Point frameDimensions, Point sheetSize) 
-            : base(texture, location, velocity, (float)Math.Atan2((double)velocity.Y, (double)velocity.X), Color.White, SpriteEffects.None, Vector2.One,
+            : base(texture, location, velocity, (float)Math.Atan2(velocity.Y, velocity.X), Color.White, SpriteEffects.None, Vector2.One,
             layer, frameDimensions, sheetSize, 30)
         {
             this.BulletType = Weapon.WeaponType.None;
@@ -104,7 +104,7 @@ namespace RocketNarwhal
             // Computed after the switch, since the base constructor receives rotation 0 and the
             // texture is only set above; atan2 of the velocity makes the sprite face its travel
             // direction, e.g. velocity (0, 5) gives pi/2.
-            this.rotation = (float)Math.Atan2((double)this.speed.Y, (double)this.speed.X);
+            this.rotation = (float)Math.Atan2(this.speed.Y, this.speed.X);
         }
 
         public override void Update(GameTime gameTime)
