@@ -366,7 +366,7 @@ namespace RocketNarwhal
                 case EnemyType.Other:
                     // Spins the sprite a fixed small step counter-clockwise every update, so spin
                     // rate depends on update rate rather than elapsed time.
-                    rotation -= 0.0130899694728851318359375f;
+                    rotation -= 0.01308997f;
                     break;
             }
             position += speed; // Moves me.
