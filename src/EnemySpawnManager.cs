@@ -41,9 +41,6 @@ namespace RocketNarwhal
 
         private void SpawnSchoolOfCod(Vector2 position)
         {
-            // This value is never used; each cod in the school gets its own health from SpawnCod.
-            var health = HealthByDifficulty(1, 2, 4);
-
             int xOffset = Enemy.CodCollisionMap.Width;
             int yOffset = Enemy.CodCollisionMap.Height;
 
