@@ -74,8 +74,8 @@ namespace RocketNarwhal
         /// Construct a new Flames instance with the rainbow texture
         /// </summary>
         /// <param name="location">The flame's location</param>
-        /// <param name="arbitrary">Marks the flame as a rainbow flame</param>
-        public Flames(Vector2 location, byte arbitrary)
+        /// <param name="rainbow">Marks the flame as a rainbow flame</param>
+        public Flames(Vector2 location, byte rainbow)
             : base(rainbowTexture, location, Vector2.Zero, 0f, Color.White, SpriteEffects.None,
             Vector2.One,
             .85f,
